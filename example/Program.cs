@@ -171,13 +171,9 @@ static class Program {
 		string line;
 		while (!Application.quitRequested && (line = Console.ReadLine()) != null) {
 			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			try {
-				if (!Do(w)) { Console.WriteLine(usage); continue; }
-			} catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) {
-				Console.WriteLine(usage);
-				continue;
-			}
-			Show();
+			bool done;
+			try { done = Do(w); } catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { done = false; }
+			if (done) Show(); else Console.WriteLine(usage);
 		}
 	}
 
