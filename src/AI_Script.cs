@@ -25,7 +25,7 @@ public class AI_Script : MonoBehaviour{
 	private bool collion = false;
 	private float _originalRotX;
 	private float _originalRotZ;
-	private bool bol1;
+	private bool offRoute;
 	private bool reset;
 	private int path;
 	private int route = 1;
@@ -86,7 +86,7 @@ public class AI_Script : MonoBehaviour{
 
 		Vector3 target = new Vector3();
 
-		if(!bol1){
+		if(!offRoute){
 		target = activeWayPoint.CalculateTargetPosition(transform.position);
 		route = 1;
 
@@ -102,7 +102,7 @@ public class AI_Script : MonoBehaviour{
 		if(activeWayPoint.collider == triggerWaypoint && !gameFinished){
 			reset = true;
 			activeWayPoint = activeWayPoint.next;
-			// Setting path back to 0 lets the raycasts flip bol1 once more for the new waypoint.
+			// Setting path back to 0 lets the raycasts flip offRoute once more for the new waypoint.
 			path = 0;
 
 		}
@@ -119,14 +119,14 @@ public class AI_Script : MonoBehaviour{
 		Transform obj = null;
 		
 		if(Physics.Raycast(new Vector3(frontLeftWheel.transform.position.x,frontLeftWheel.transform.position.y+0.6f,frontLeftWheel.transform.position.z),frontLPos, out hit, 40f, layerMask)){ 
-			// A hit on an object named "Body" flips bol1. Setting path to 1 blocks further flips
+			// A hit on an object named "Body" flips offRoute. Setting path to 1 blocks further flips
 			// until the next waypoint.
 			if(hit.collider.gameObject.name == "Body" && path == 0 )
 			{
-				if(bol1)
-					bol1 = false;
+				if(offRoute)
+					offRoute = false;
 				else 
-					bol1 = true;
+					offRoute = true;
 
 				path = 1;
 				
@@ -136,10 +136,10 @@ public class AI_Script : MonoBehaviour{
 		if(Physics.Raycast(new Vector3(frontRightWheel.transform.position.x,frontRightWheel.transform.position.y+0.6f,frontRightWheel.transform.position.z),frontLPos, out hit, 40f, layerMask)){ 
 			if(hit.collider.gameObject.name == "Body" && path == 0 )
 			{
-				if(bol1)
-					bol1 = false;
+				if(offRoute)
+					offRoute = false;
 				else 
-					bol1 = true;
+					offRoute = true;
 
 				path = 1;
 				
