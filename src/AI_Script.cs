@@ -42,7 +42,7 @@ public class AI_Script : MonoBehaviour{
 		RaceFinishTime = 0;
 		position= 0;
 		activeWayPoint = WayPoint.start;
-		rigidbody.centerOfMass = new Vector3 (0f,0f,0f);
+		rigidbody.centerOfMass = Vector3.zero;
 		rigidbody.inertiaTensorRotation = Quaternion.identity;
 		// The inertia tensor scales with mass. For example, mass 1000 gives (1000, 1000, 2000),
 		// with the larger value on the z axis.
@@ -109,16 +109,12 @@ public class AI_Script : MonoBehaviour{
 	}
 
 	public virtual void Update(){
-		Vector3 frontLPos = new Vector3(transform.forward.x, transform.forward.y, transform.forward.z) * 40f;
-		Vector3 frontRPos = new Vector3(transform.forward.x, transform.forward.y, transform.forward.z) * 40f;
+		Vector3 ahead = transform.forward * 40f;
 
 
 		RaycastHit hit;
-		int hitCount;
-		Vector3 ahead;
-		Transform obj = null;
 		
-		if(Physics.Raycast(new Vector3(frontLeftWheel.transform.position.x,frontLeftWheel.transform.position.y+0.6f,frontLeftWheel.transform.position.z),frontLPos, out hit, 40f, layerMask)){ 
+		if(Physics.Raycast(new Vector3(frontLeftWheel.transform.position.x,frontLeftWheel.transform.position.y+0.6f,frontLeftWheel.transform.position.z),ahead, out hit, 40f, layerMask)){ 
 			// A hit on an object named "Body" flips offRoute. Setting path to 1 blocks further flips
 			// until the next waypoint.
 			if(hit.collider.gameObject.name == "Body" && path == 0 )
@@ -133,7 +129,7 @@ public class AI_Script : MonoBehaviour{
 			}
 		}
 
-		if(Physics.Raycast(new Vector3(frontRightWheel.transform.position.x,frontRightWheel.transform.position.y+0.6f,frontRightWheel.transform.position.z),frontLPos, out hit, 40f, layerMask)){ 
+		if(Physics.Raycast(new Vector3(frontRightWheel.transform.position.x,frontRightWheel.transform.position.y+0.6f,frontRightWheel.transform.position.z),ahead, out hit, 40f, layerMask)){ 
 			if(hit.collider.gameObject.name == "Body" && path == 0 )
 			{
 				if(offRoute)
