@@ -22,7 +22,7 @@ public class AI_Script : MonoBehaviour{
 	private bool gameFinished;
 	public static int carPosition = 0;
 	public static int position;
-	private bool collion = false;
+	private bool collision = false;
 	private float _originalRotX;
 	private float _originalRotZ;
 	private bool offRoute;
@@ -57,7 +57,7 @@ public class AI_Script : MonoBehaviour{
 			// Atan2(x, z) is the signed angle from forward to the target. For example, a target 1
 			// to the right and 1 ahead gives 45°, which the clamp limits to 25°.
 			float newSteer = Mathf.Atan2(relativeVector.x, relativeVector.z);
-			newSteer *= 180f/Mathf.PI;
+			newSteer *= Mathf.Rad2Deg;
 			newSteer = Mathf.Clamp(newSteer, -steerMaxAngle, steerMaxAngle);
 			frontLeftWheel.localEulerAngles = new Vector3(0,newSteer,0);
 			frontRightWheel.localEulerAngles = new Vector3(0,newSteer,0);
