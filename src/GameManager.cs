@@ -23,7 +23,7 @@ public class GameManager : MonoBehaviour {
 	public GUIText timer;
 	public static int i;
 	
-	object mission_Status;
+	int mission_Status;
 	public bool instrution = true;
 	public static bool is_game_over = false;
 	public GUIText[] Inst;
@@ -61,7 +61,7 @@ public class GameManager : MonoBehaviour {
 		
 		// A level outside 0–9 matches no case. instrution then stays true, so Update returns early
 		// and the timer never runs.
-		switch ((int)mission_Status) {
+		switch (mission_Status) {
 		case 0 :    
 			missions[0].SetActive(true);
 			// Time limits by level, in seconds: 90, 130, 120, 120, 170, 180, 220, 240, 240, 252.
@@ -184,10 +184,9 @@ public class GameManager : MonoBehaviour {
 		}   
 		
 		
-		// mission_Status is a boxed int; object.Equals compares its value. Checkpoints needed:
-		// levels 0–1 need 2, 2–3 need 3, 4–5 need 5, 6–7 need 6, 8–9 need 7. MissionClear is set
-		// to level + 1.
-		if(object.Equals(mission_Status, 0))
+		// Checkpoints needed: levels 0–1 need 2, 2–3 need 3, 4–5 need 5, 6–7 need 6, 8–9 need 7.
+		// MissionClear is set to level + 1.
+		if(mission_Status == 0)
 		{ 
 			if(checkPoint == 2 && completionTime > 0)
 			{
@@ -199,7 +198,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 1))
+		else if(mission_Status == 1)
 		{ 
 			if(checkPoint == 2 && completionTime > 0)
 			{
@@ -210,7 +209,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 2))
+		else if(mission_Status == 2)
 		{  
 			if(checkPoint == 3 && completionTime > 0)
 			{
@@ -221,7 +220,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 3))
+		else if(mission_Status == 3)
 		{ 
 			if(checkPoint == 3 && completionTime > 0)
 			{
@@ -232,7 +231,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 4))
+		else if(mission_Status == 4)
 		{  
 			if(checkPoint == 5 && completionTime > 0)
 			{
@@ -243,7 +242,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 5))
+		else if(mission_Status == 5)
 		{  
 			if(checkPoint == 5 && completionTime > 0)
 			{
@@ -254,7 +253,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 6))
+		else if(mission_Status == 6)
 		{ 
 			if(checkPoint == 6 && completionTime > 0)
 			{
@@ -265,7 +264,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 7))
+		else if(mission_Status == 7)
 		{
 			if(checkPoint == 6 && completionTime > 0)
 			{
@@ -276,7 +275,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 8))
+		else if(mission_Status == 8)
 		{     
 			if(checkPoint == 7 && completionTime > 0)
 			{
@@ -287,7 +286,7 @@ public class GameManager : MonoBehaviour {
 				ScrnTap = false;
 			}
 		}
-		else if(object.Equals(mission_Status, 9))
+		else if(mission_Status == 9)
 		{
 			if(checkPoint == 7 && completionTime > 0)
 			{
