@@ -138,7 +138,7 @@ public class MainMenu : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// menu_back_press is public and static.
+	/// Started by Back: 0.4 s later it arms quit and sets menu_back_press.
 	/// </summary>
 	public virtual IEnumerator level_to_load (){
 		yield return new WaitForSeconds(0.4f);
